@@ -1,0 +1,126 @@
+using UnityEngine;
+using System.Collections;
+using System.Xml;
+using System;
+using System.Collections.Generic;
+
+
+public class AdBannerRotator : MonoBehaviour {
+
+	private int value;
+	SpriteRenderer ImageView;
+	WWW www;
+	public SpriteRenderer backgroundRenderer;
+	public String url;
+	public List<String> datum;
+	public List<String> description;
+	public List<String> photo;
+	public List<String> link_store;
+	public bool isNetword;
+	float nextSecond;
+	float rateOfTime;
+	public String fallbackImageUrl = "http://s3.adserver.example/uploads/media/game/icon-ball-crush1.png";
+
+	void Start(){
+		ImageView = GetComponent<SpriteRenderer>();
+
+		StartCoroutine(getData());
+
+	}
+	void Update(){
+
+		if (isNetword == true) {
+			if (Time.time > nextSecond) {
+				nextSecond = Time.time + rateOfTime;
+				StartCoroutine (Loadfromweb ());
+
+			}
+		}
+	}
+
+	IEnumerator Loadfromweb(){
+		yield return new WaitForSeconds (1);
+
+		value = UnityEngine.Random.Range (0, link_store.Count);
+
+		string url1 = photo[value];
+		www = new WWW(url1);
+		yield return www;
+
+		this.ImageView.sprite = UnityEngine.Sprite.Create(www.texture, new UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new UnityEngine.Vector2(0.5f, 0.5f));
+
+	}
+
+	IEnumerator getData(){
+		url =  "http://s3.adserver.example/api/ads/list?gstore_id=1&skey=YOUR_API_KEY";
+		WWW www = new WWW(url);
+		yield return www;
+
+		// check for errors
+		if (string.IsNullOrEmpty(www.error))
+		{
+			isNetword = true;
+			XmlDocument _doc = new XmlDocument();
+			_doc.XmlResolver = null;
+			_doc.LoadXml(www.text);
+			XmlNodeList list = _doc.LastChild.ChildNodes;
+			String status = list[1].ChildNodes[0].InnerText;
+			print ("status "+status);
+			PlayerPrefs.GetString("status",status);
+
+			String message = list[2].ChildNodes[0].InnerText;
+			PlayerPrefs.GetString("message",message);
+			rateOfTime = int.Parse(message);
+			print ("message "+message);
+
+
+			XmlNode datanode = list[3];
+
+			for(int u=0; u<list [3].ChildNodes.Count; u++){
+
+				XmlNodeList data2 = datanode.ChildNodes[u].ChildNodes;
+				print (data2.Count);
+
+				for(int u2=0;u2<data2.Count; u2++){
+
+					String vale = datanode.ChildNodes[u].ChildNodes[u2].InnerText;
+
+					switch(u2){
+					case 0:
+						datum.Add (vale);
+						break;
+					case 1:
+						description.Add (vale);
+						break;
+					case 2:
+						photo.Add (vale);
+						break;
+					case 3:
+						link_store.Add (vale);
+						break;
+				
+					}
+				}
+			}
+			www = new WWW(fallbackImageUrl);
+			StartCoroutine(Loadfromweb());
+
+		}
+		else
+		{
+			print("Error downloading: " + www.error);
+		}
+	}
+	void OnMouseDown()
+	{
+		if (isNetword == true) {
+			String valueLink = link_store [value];
+			Application.OpenURL (valueLink);
+	
+		}else{
+			Application.OpenURL ("https://play.google.com/store/apps/details?id=com.example.puzzlegame");
+		}
+		
+	}
+
+}
