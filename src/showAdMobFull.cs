@@ -24,7 +24,7 @@ public class showAdMobFull : MonoBehaviour {
 		showPopup = this;
 	}
 	void Update(){
-		int ischeckScene = PlayerPrefs.GetInt ("isCheck", 0);
+		int ischeckScene = PlayerPrefs.GetInt ("isShowFullAdmob", 0);
 		if (ischeckScene == 1 && !ischeck) {
 			if (PlayerPrefs.GetString ("admob_popup") != null && PlayerPrefs.GetString ("admob_popup") != string.Empty) {
 				if (!AdMobAndroid.isInterstitalReady ()) {

@@ -15,7 +15,7 @@ public class timebar : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		DeathTimerBar.fillAmount -= IncreaseAmount * Time.deltaTime;
-		if (DeathTimerBar.fillAmount == 0) {
+		if (isTimer && DeathTimerBar.fillAmount == 0) {
 
 			GameObject[] obj = GameObject.FindGameObjectsWithTag ("item");
 			foreach(GameObject entry in obj) {
