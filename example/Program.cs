@@ -60,6 +60,11 @@ public static class GameScene
 		return Screen();
 	}
 
+	public static ManagerControl Manager()
+	{
+		return GameObject.Find("ManagerControl").GetComponent<ManagerControl>();
+	}
+
 	public static GameObject Tile(int row, int col)
 	{
 		return GameObject.FindGameObjectsWithTag("item").FirstOrDefault(t => t.GetComponent<Item>().Row == row && t.GetComponent<Item>().Col == col);
@@ -106,7 +111,7 @@ public static class GameScene
 		for (int i = 1; i < frames; i++)
 			EngineLoop.Frame();
 		// A scene loaded at the end of the last frame starts in the next.
-		if (GameObject.Find("ManagerControl").GetComponent<ManagerControl>().ls_Fullitems.Count == 0)
+		if (Manager().ls_Fullitems.Count == 0)
 			EngineLoop.Frame();
 		return Screen();
 	}
@@ -115,7 +120,7 @@ public static class GameScene
 	// under it has a sprite, blank where neither has; "*" where a bgclick marker lies.
 	public static string Screen()
 	{
-		ManagerControl manager = GameObject.Find("ManagerControl").GetComponent<ManagerControl>();
+		ManagerControl manager = Manager();
 		timebar bar = GameObject.Find("timebar").GetComponent<timebar>();
 		Sprite banner = GameObject.Find("banner").GetComponent<SpriteRenderer>().sprite;
 		Vector3[] marks = GameObject.FindGameObjectsWithTag("bgclick").Select(o => o.transform.position).ToArray();

@@ -340,10 +340,14 @@ namespace UnityEngine
 		static Dictionary<string, string> Read()
 		{
 			Dictionary<string, string> prefs = new Dictionary<string, string>();
-			if (File.Exists(FilePath()))
-				foreach (string line in File.ReadAllLines(FilePath()))
-					if (line.Contains('='))
-						prefs[line.Split('=')[0].Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+			string path = FilePath();
+			if (File.Exists(path))
+				foreach (string line in File.ReadAllLines(path))
+				{
+					int equals = line.IndexOf('=');
+					if (equals > 0)
+						prefs[line.Substring(0, equals).Trim()] = line.Substring(equals + 1).Trim();
+				}
 			return prefs;
 		}
 
@@ -424,7 +428,7 @@ namespace UnityEngine
 		internal static string sceneToLoad;
 		static List<Routine> routines = new List<Routine>();
 		static int frameCount;
-		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		internal class Routine
 		{
@@ -434,9 +438,9 @@ namespace UnityEngine
 			public int frame;
 		}
 
-		public static List<GameObject> Active()
+		public static IEnumerable<GameObject> Active()
 		{
-			return objects.Where(o => o.activeSelf).ToList();
+			return objects.Where(o => o.activeSelf);
 		}
 
 		public static void Load(string scene)
@@ -509,7 +513,7 @@ namespace UnityEngine
 
 		internal static void Call(Component c, string name)
 		{
-			string key = c.GetType().FullName + "." + name;
+			(Type, string) key = (c.GetType(), name);
 			MethodInfo method;
 			if (!methods.TryGetValue(key, out method))
 				methods[key] = method = c is MonoBehaviour ? c.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
