@@ -11,7 +11,7 @@ public class GameTests : SceneTest
 		ManagerControl manager = Start();
 		Assert.StartsWith("GamePlay/bg", GameObject.Find("bg4").GetComponent<SpriteRenderer>().sprite.name);
 		Assert.Equal("1", Stored("levelGame"));
-		Assert.Equal(Enumerable.Range(0, 36).SelectMany(k => Enumerable.Repeat(k, 4)), Kinds());
+		Assert.Equal(FullDeal, Kinds());
 		for (int i = 0; i <= 10; i++)
 			for (int j = 0; j <= 17; j++)
 				if (i == 0 || i == 10 || j == 0 || j == 17)
@@ -62,8 +62,7 @@ public class GameTests : SceneTest
 		Run("tap 5 5");
 		Assert.Empty(Marked());
 		Assert.Null(manager.POS1);
-		Run("tap 5 5");
-		Run("tap 5 " + Enumerable.Range(6, 10).First(c => manager.map[5, c] != manager.map[5, 5]));
+		TapTwoKinds();
 		// An inner tile of a full board is walled in: no other tile of its kind joins it.
 		Vector2 other = manager.ls_Fullitems.Keys.First(k => (k.x != 5 || k.y != 8) && manager.map[(int)k.x, (int)k.y] == manager.map[5, 8]);
 		Run("tap 5 8");
@@ -79,15 +78,13 @@ public class GameTests : SceneTest
 	public void SoundsPlayOnlyWhenStateSoundIsNotOne()
 	{
 		Start("state_sound=0");
-		Run("tap 5 5");
-		Run("tap 5 " + Enumerable.Range(6, 10).First(c => Manager.map[5, c] != Manager.map[5, 5]));
+		TapTwoKinds();
 		Match(9, Pair(9));
 		Assert.Contains("AudioSource played: SoundFail", output.ToString());
 		Assert.Contains("AudioSource played: bg4", output.ToString());
 		Start();
 		output.GetStringBuilder().Clear();
-		Run("tap 5 5");
-		Run("tap 5 " + Enumerable.Range(6, 10).First(c => Manager.map[5, c] != Manager.map[5, 5]));
+		TapTwoKinds();
 		Match(9, Pair(9));
 		Assert.DoesNotContain("AudioSource played", output.ToString());
 	}
@@ -119,18 +116,16 @@ public class GameTests : SceneTest
 	{
 		Start();
 		Run("hint");
-		Vector2[] marked = Marked().ToArray();
-		Assert.Equal(2, marked.Length);
-		Run("tap " + marked[0].x + " " + marked[0].y);
-		Run("tap " + marked[1].x + " " + marked[1].y);
-		Assert.Contains("score 000010", Run("wait 1"));
+		Assert.Equal(2, Marked().Count);
+		MatchMarked();
+		Assert.Contains("score 000010", GameScene.Screen());
 		Start();
 		DealDead();
 		int[,] dead = (int[,])Manager.map.Clone();
 		Run("hint");
 		Assert.Empty(Marked());
 		Assert.NotEqual(dead, Manager.map);
-		Assert.Equal(Enumerable.Range(0, 36).SelectMany(k => Enumerable.Repeat(k, 4)), Kinds());
+		Assert.Equal(FullDeal, Kinds());
 	}
 
 	[Fact]
@@ -178,13 +173,8 @@ public class GameTests : SceneTest
 		for (int tries = 0; tries < 500 && Manager == first; tries++)
 		{
 			Run("hint");
-			Vector2[] marked = Marked().ToArray();
-			if (marked.Length == 2)
-			{
-				Run("tap " + marked[0].x + " " + marked[0].y);
-				Run("tap " + marked[1].x + " " + marked[1].y);
-				Run("wait 1");
-			}
+			if (Marked().Count == 2)
+				MatchMarked();
 		}
 		Assert.NotSame(first, Manager);
 		Assert.Equal(144, Kinds().Count);

@@ -48,7 +48,10 @@ public abstract class SceneTest : IDisposable
 		return Manager;
 	}
 
-	protected static ManagerControl Manager { get { return GameObject.Find("ManagerControl").GetComponent<ManagerControl>(); } }
+	protected static ManagerControl Manager { get { return GameScene.Manager(); } }
+
+	// Each of the 36 kinds four times: the board as dealt.
+	protected static readonly int[] FullDeal = Enumerable.Range(0, 36).SelectMany(k => Enumerable.Repeat(k, 4)).ToArray();
 
 	protected static string Run(string command)
 	{
@@ -86,6 +89,21 @@ public abstract class SceneTest : IDisposable
 					return new[] { c1, c2 };
 		Run("reset");
 		return Pair(row);
+	}
+
+	// Taps (5, 5), then the first tile of another kind to its right.
+	protected static void TapTwoKinds()
+	{
+		Run("tap 5 5");
+		Run("tap 5 " + Enumerable.Range(6, 10).First(c => Manager.map[5, c] != Manager.map[5, 5]));
+	}
+
+	protected static void MatchMarked()
+	{
+		Vector2[] marked = Marked().ToArray();
+		Run("tap " + marked[0].x + " " + marked[0].y);
+		Run("tap " + marked[1].x + " " + marked[1].y);
+		Run("wait 1");
 	}
 
 	protected static void Match(int row, int[] cols)
