@@ -19,6 +19,7 @@ public class AdBannerRotator : MonoBehaviour {
 	public bool isNetword;
 	float nextSecond;
 	float rateOfTime;
+	Sprite shown;
 	public String fallbackImageUrl = "http://s3.adserver.example/uploads/media/game/icon-ball-crush1.png";
 
 	void Start(){
@@ -44,11 +45,19 @@ public class AdBannerRotator : MonoBehaviour {
 		value = UnityEngine.Random.Range (0, link_store.Count);
 
 		string url1 = photo[value];
-		www = new WWW(url1);
+		WWW www = new WWW(url1);
 		yield return www;
 
-		this.ImageView.sprite = UnityEngine.Sprite.Create(www.texture, new UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new UnityEngine.Vector2(0.5f, 0.5f));
-
+		if (string.IsNullOrEmpty(www.error)) {
+			Texture2D texture = www.texture;
+			this.ImageView.sprite = UnityEngine.Sprite.Create(texture, new UnityEngine.Rect(0, 0, texture.width, texture.height), new UnityEngine.Vector2(0.5f, 0.5f));
+			if (shown != null) {
+				Destroy (shown.texture);
+				Destroy (shown);
+			}
+			shown = this.ImageView.sprite;
+		}
+		www.Dispose ();
 	}
 
 	IEnumerator getData(){
@@ -59,17 +68,16 @@ public class AdBannerRotator : MonoBehaviour {
 		// check for errors
 		if (string.IsNullOrEmpty(www.error))
 		{
-			isNetword = true;
 			XmlDocument _doc = new XmlDocument();
 			_doc.XmlResolver = null;
 			_doc.LoadXml(www.text);
 			XmlNodeList list = _doc.LastChild.ChildNodes;
 			String status = list[1].ChildNodes[0].InnerText;
 			print ("status "+status);
-			PlayerPrefs.GetString("status",status);
+			PlayerPrefs.SetString("status",status);
 
 			String message = list[2].ChildNodes[0].InnerText;
-			PlayerPrefs.GetString("message",message);
+			PlayerPrefs.SetString("message",message);
 			rateOfTime = int.Parse(message);
 			print ("message "+message);
 
@@ -102,6 +110,7 @@ public class AdBannerRotator : MonoBehaviour {
 					}
 				}
 			}
+			isNetword = true;
 			www = new WWW(fallbackImageUrl);
 			StartCoroutine(Loadfromweb());
 

@@ -422,7 +422,7 @@ public class ManagerControl : MonoBehaviour {
                 int _randomIndex = temp[index];
                 map[i, j] = _randomIndex;
                 item.GetComponent<SpriteRenderer>().sprite = Sprites[_randomIndex];
-                item.transform.localScale.Set(1.5f,1.5f,1);
+                item.transform.localScale = new Vector3(1.5f, 1.5f, 1);
                 index++;
                 ls_Fullitems.Add(new Vector2(i,j),item);
             }
@@ -471,9 +471,9 @@ public class ManagerControl : MonoBehaviour {
     /// <summary>
     /// Marks in SHIT every empty cell the start v can reach through -1 cells with one straight
     /// segment, or with two segments at a right angle. First-segment cells get root R = -1. With
-    /// tracking, a second-segment cell's root is the cell where it turned. v itself is marked, but
-    /// it is a tile, so CheckShit_Fast never stops on it. This also stores v in POS1_SAVE for
-    /// CheckShit.
+    /// tracking, a second-segment cell's root is the cell where it turned. v itself is marked, so
+    /// CheckShit_Fast also stops on it when it lies straight ahead. This also stores v in POS1_SAVE
+    /// for CheckShit.
     /// </summary>
     public void SetShit(Vec2 v, bool isneedtotrack=false)
     {
@@ -484,8 +484,7 @@ public class ManagerControl : MonoBehaviour {
         // The horizontal first run below mirrors this.
         for (int dir = 0; dir < 2; dir++)
         {
-            // At most 15 steps each way, or fewer when the grid edge or the first tile ends the
-            // run.
+            // Each way until the grid edge or the first tile ends the run.
             for (int dulieu = 1; dulieu < 16; dulieu++)
             {
                 int x = v.R + dulieu * D[dir];
@@ -512,7 +511,7 @@ public class ManagerControl : MonoBehaviour {
 
         for (int dir = 0; dir < 2; dir++)
         {
-            for (int dulieu = 1; dulieu < 16; dulieu++)
+            for (int dulieu = 1; dulieu < NumCol; dulieu++)
             {
                 int y = v.C + dulieu * D[dir];
                 if (y < 0 || y >= NumCol)
@@ -538,7 +537,7 @@ public class ManagerControl : MonoBehaviour {
     {
         for (int dir = 0; dir < 2; dir++)
         {
-            for (int dulieu = 1; dulieu < 16; dulieu++)
+            for (int dulieu = 1; dulieu < NumCol; dulieu++)
             {
                 int y = v.C + dulieu * D[dir];
                 if (y < 0 || y >= NumCol)
@@ -685,8 +684,7 @@ public class ManagerControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// In a shared row or column the end may see POS1 directly. CheckShit_Fast tests occupancy
-    /// before marks, so it can never land on POS1 itself. Other pairs use the fast scan that
+    /// In a shared row or column the end may see POS1 directly. Other pairs use the fast scan that
     /// prefers fewer bends.
     /// </summary>
     public bool CheckShit_Slow(Vec2 v)
@@ -749,7 +747,7 @@ public class ManagerControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// Scans up to 15 cells in each of four directions from v, through empty cells only. With
+    /// Scans each of four directions from v through empty cells, up to the marked start tile. With
     /// is_find_best_way, a marked cell with root R -1 (one bend at most) returns at once. Otherwise
     /// the first two-bend candidate is kept and used only if no such cell turns up. Without it, the
     /// first marked cell wins.
@@ -759,7 +757,7 @@ public class ManagerControl : MonoBehaviour {
         CheckShit_Fast_temp = null;
         for (int dir = 0; dir < 4; dir++)
         {
-            for (int dulieu = 1; dulieu < 16; dulieu++)
+            for (int dulieu = 1; dulieu < NumCol; dulieu++)
             {
                 int x = (v.R + dulieu * DY[dir]);
                 int y = (v.C + dulieu * DX[dir]);
@@ -767,7 +765,7 @@ public class ManagerControl : MonoBehaviour {
                 {
                     break;
                 }
-                if (map[x, y] != -1)
+                if (map[x, y] != -1 && !SHIT[x, y])
                 {
                     break;
                 }
@@ -801,7 +799,7 @@ public class ManagerControl : MonoBehaviour {
 
     public bool CheckShit_Slow_Child(Vec2 v, int dx, int dy)
     {
-        for (int dr = 1; dr < 16; dr++)
+        for (int dr = 1; dr < NumCol; dr++)
         {
             int x = (v.R + dr * dx);
             int y = (v.C + dr * dy);
@@ -1066,6 +1064,7 @@ public class ManagerControl : MonoBehaviour {
 
             }
         }
+        CheckAndSwapThings();
     }
 
     public void SortArrayRight()
@@ -1097,6 +1096,7 @@ public class ManagerControl : MonoBehaviour {
 
             }
         }
+        CheckAndSwapThings();
     }
 
     public void SortArrayTop()
@@ -1131,6 +1131,7 @@ public class ManagerControl : MonoBehaviour {
 
             }
         }
+        CheckAndSwapThings();
     }
 
     public void SortArrayDow()
@@ -1161,6 +1162,7 @@ public class ManagerControl : MonoBehaviour {
 
             }
         }
+        CheckAndSwapThings();
     }
 
     public void RemoveBg()
@@ -1193,13 +1195,15 @@ public class ManagerControl : MonoBehaviour {
 	//checkwin
 	public void checkwin()
 	{
-		for (int i = 1; i < NumRow - 1; i++)
+		bool isFound = false;
+		for (int i = 1; i < NumRow - 1 && !isFound; i++)
 		{
 			for (int j = 1; j < NumCol - 1; j++)
 			{
 				if (map[i, j] != -1)
 				{
 						PlayerPrefs.SetInt ("isWin", 0);
+					isFound = true;
 					break;
 
 				}
@@ -1209,7 +1213,7 @@ public class ManagerControl : MonoBehaviour {
 			}
 		}
 		// This runs at once, while the shift and background coroutines still wait 0.4 s, so it
-		// sees the map before tiles slide.
+		// sees the map before tiles slide; each shift checks again once they have slid.
 		CheckAndSwapThings ();
 	}
 	//swap2
@@ -1269,6 +1273,7 @@ public class LPath
     public Vec2 v0;
     public Vec2 v1;
     public Vec2 v2;
+    public Vec2 v3;
     public LPath(Vec2 _v0, Vec2 _v1)
     {
         v0 = _v0;
@@ -1285,5 +1290,6 @@ public class LPath
         v0 = _v0;
         v1 = _v1;
         v2 = _v2;
+        v3 = _v3;
     }
 }

@@ -30,7 +30,7 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj)
 		{
-			EngineLoop.objects.Remove((GameObject)obj);
+			EngineLoop.objects.Remove(obj as GameObject);
 		}
 	}
 
@@ -370,8 +370,13 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value)
 		{
+			SetString(key, value.ToString());
+		}
+
+		public static void SetString(string key, string value)
+		{
 			Dictionary<string, string> prefs = Read();
-			prefs[key] = value.ToString();
+			prefs[key] = value;
 			File.WriteAllLines(FilePath(), prefs.Select(p => p.Key + "=" + p.Value));
 		}
 	}
@@ -388,7 +393,7 @@ namespace UnityEngine
 
 	// A real HTTP GET (HttpClient honours http_proxy), made at once, so a coroutine that yields it
 	// goes on in the next frame.
-	public class WWW
+	public class WWW : IDisposable
 	{
 		public string text = "";
 		public string error = "";
@@ -414,6 +419,10 @@ namespace UnityEngine
 			{
 				error = e.GetBaseException().Message;
 			}
+		}
+
+		public void Dispose()
+		{
 		}
 	}
 
@@ -491,10 +500,20 @@ namespace UnityEngine
 		}
 
 		// Runs the body up to its next yield: WaitForSeconds waits that much game time, anything
-		// else a frame.
+		// else a frame. As in Unity, an exception ends the coroutine and is logged, and play goes on.
 		internal static void Resume(Routine r)
 		{
-			if (!r.body.MoveNext())
+			bool more;
+			try
+			{
+				more = r.body.MoveNext();
+			}
+			catch (Exception e)
+			{
+				Debug.Log(e.GetType().Name + ": " + e.Message);
+				more = false;
+			}
+			if (!more)
 			{
 				routines.Remove(r);
 				return;

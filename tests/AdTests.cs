@@ -9,17 +9,24 @@ using Xunit;
 
 public class AdTests : SceneTest
 {
+	// Starts the ad-list stand-in over its files, or over dir, as the proxy, and waits till it answers.
+	static Process Serve(string dir = "")
+	{
+		int port = FreePort();
+		Process server = Process.Start("python3", Path.Combine(AppContext.BaseDirectory, "../../../../stubs/adserver/server.py") + " " + port + " " + dir);
+		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+		for (int wait = 0; wait < 50 && new WWW("http://s3.adserver.example/api/ads/list").error != ""; wait++)
+			System.Threading.Thread.Sleep(100);
+		return server;
+	}
+
 	[Fact]
 	public void BannerShowsAndLinksTheAdsOfTheList()
 	{
-		int port = FreePort();
-		using (Process server = Process.Start("python3", Path.Combine(AppContext.BaseDirectory, "../../../../stubs/adserver/server.py") + " " + port))
+		using (Process server = Serve())
 		{
 			try
 			{
-				HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
-				for (int wait = 0; wait < 50 && new WWW("http://s3.adserver.example/api/ads/list").error != ""; wait++)
-					System.Threading.Thread.Sleep(100);
 				Start();
 				Run("wait 2");
 				AdBannerRotator banner = GameObject.Find("banner").GetComponent<AdBannerRotator>();
@@ -40,13 +47,33 @@ public class AdTests : SceneTest
 	}
 
 	[Fact]
-	public void UnreachableAdListLeavesTheFallbackStorePage()
+	public void UnreachableOrShortAdListLeavesTheFallbackStorePage()
 	{
 		Start();
 		Run("wait 1");
 		Run("tap banner");
 		Assert.Contains("Error downloading: Connection refused", output.ToString());
 		Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.example.puzzlegame", output.ToString());
+		string dir = Directory.CreateTempSubdirectory().FullName;
+		Directory.CreateDirectory(dir + "/api/ads");
+		File.WriteAllText(dir + "/api/ads/list", "<response><game/><status><value>error</value></status></response>");
+		using (Process server = Serve(dir))
+		{
+			try
+			{
+				Start();
+				output.GetStringBuilder().Clear();
+				Run("wait 3");
+				Run("tap banner");
+				Assert.Equal(2, output.ToString().Split("Exception").Length);
+				Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.example.puzzlegame", output.ToString());
+			}
+			finally
+			{
+				server.Kill();
+				Directory.Delete(dir, true);
+			}
+		}
 	}
 
 	[Fact]

@@ -63,10 +63,10 @@ public class GameTests : SceneTest
 		Assert.Empty(Marked());
 		Assert.Null(manager.POS1);
 		TapTwoKinds();
-		// An inner tile of a full board is walled in: no other tile of its kind joins it.
-		Vector2 other = manager.ls_Fullitems.Keys.First(k => (k.x != 5 || k.y != 8) && manager.map[(int)k.x, (int)k.y] == manager.map[5, 8]);
+		// Inner tiles of a full board are walled in: two of a kind that aren't neighbours can't join.
+		manager.map[2, 2] = manager.map[5, 8];
 		Run("tap 5 8");
-		Run("tap " + other.x + " " + other.y);
+		Run("tap 2 2");
 		Run("wait 1");
 		Assert.Empty(Marked());
 		Assert.Null(manager.POS1);

@@ -42,10 +42,24 @@ public class RuleTests : SceneTest
 		Assert.True(manager.CheckIsAvailable());
 		Run("hint");
 		Assert.Empty(Marked());
+		manager.checkwin();
+		Assert.Equal("1", Stored("isWin"));
 		DealDead();
 		Assert.False(manager.CheckIsAvailable());
 		manager.checkwin();
 		Assert.True(manager.CheckIsAvailable());
 		Assert.Equal(144, Kinds().Count);
+		for (int j = 1; j <= 16; j++)
+			manager.map[9, j] = -1;
+		manager.checkwin();
+		Assert.Equal("0", Stored("isWin"));
+		// Matching (5, 7) and (5, 8) lets (4, 7) join (6, 8) till row 5 slides left and walls them in.
+		Start("levelGame=1");
+		DealDead();
+		Manager.map[5, 8] = Manager.map[5, 7];
+		Manager.map[6, 8] = Manager.map[4, 7];
+		Match(5, new[] { 7, 8 });
+		Assert.Equal(-1, Manager.map[5, 16]);
+		Assert.True(Manager.CheckIsAvailable());
 	}
 }
