@@ -29,7 +29,7 @@ public class ManagerControl : MonoBehaviour {
     public GameObject _line;
     public GameObject _line1;
     public Vec2 POS1_SAVE;
-    private Vec2 CheckShit_Fast_temp;
+    private Vec2 CheckReach_Fast_temp;
     public int[,] map = new int[NumRow, NumCol];
     public Vec2 POS1 = null;
     public Vec2 POS2 = null;
@@ -351,10 +351,10 @@ public class ManagerControl : MonoBehaviour {
             for (int j = 0; j < NumCol; j++)
             {
                 map[i, j] = -1;
-                // Every cell gets a Vec2 here because SetShit writes .R into SHIT_ROOT_POS even
-                // when not tracking. SetShit on a grid that CreateMatrix has not set up would hit
+                // Every cell gets a Vec2 here because SetReach writes .R into REACH_ROOT_POS even
+                // when not tracking. SetReach on a grid that CreateMatrix has not set up would hit
                 // null.
-                SHIT_ROOT_POS[i, j] = new Vec2(); 
+                REACH_ROOT_POS[i, j] = new Vec2(); 
             }
         }
         for (int i = 1; i < NumRow - 1; i++)
@@ -445,40 +445,40 @@ public class ManagerControl : MonoBehaviour {
 		sprBg = Resources.Load<Sprite>("Items/bg");
     }
 
-    public bool[,] SHIT = new bool[NumRow,NumCol];
-    public Vec2[,] SHIT_ROOT_POS = new Vec2[NumRow,NumCol];
+    public bool[,] REACH = new bool[NumRow,NumCol];
+    public Vec2[,] REACH_ROOT_POS = new Vec2[NumRow,NumCol];
 
     public LPath CheckpairOnly(Vec2 v0, Vec2 v1)
     {
-        ResetShit();
-        SetShit(v0,true);
-        return CheckShit(v1,true);
+        ResetReach();
+        SetReach(v0,true);
+        return CheckReach(v1,true);
     }
 
-    public void ResetShit()
+    public void ResetReach()
     {
         for (int i = 0; i < NumRow; i++)
         {
             for (int j = 0; j < NumCol; j++)
             {
-                if (SHIT[i, j])
-                    SHIT[i, j] = false;
+                if (REACH[i, j])
+                    REACH[i, j] = false;
             }
         }
 
     }
 
     /// <summary>
-    /// Marks in SHIT every empty cell the start v can reach through -1 cells with one straight
+    /// Marks in REACH every empty cell the start v can reach through -1 cells with one straight
     /// segment, or with two segments at a right angle. First-segment cells get root R = -1. With
     /// tracking, a second-segment cell's root is the cell where it turned. v itself is marked, so
-    /// CheckShit_Fast also stops on it when it lies straight ahead. This also stores v in POS1_SAVE
-    /// for CheckShit.
+    /// CheckReach_Fast also stops on it when it lies straight ahead. This also stores v in POS1_SAVE
+    /// for CheckReach.
     /// </summary>
-    public void SetShit(Vec2 v, bool isneedtotrack=false)
+    public void SetReach(Vec2 v, bool isneedtotrack=false)
     {
         POS1_SAVE = new Vec2(v.R,v.C);
-        SHIT[v.R, v.C] = true;
+        REACH[v.R, v.C] = true;
 
         // The vertical first run comes first, and every cell on it starts horizontal second runs.
         // The horizontal first run below mirrors this.
@@ -496,15 +496,15 @@ public class ManagerControl : MonoBehaviour {
                 {
                     break;
                 }
-                SHIT[x, v.C] = true;
+                REACH[x, v.C] = true;
                 if (isneedtotrack==true)
                 {
                     // Tracking gives the cell a fresh Vec2, so roots from an earlier search are
                     // not reused. R = -1 marks a cell reached straight from the start.
-                    SHIT_ROOT_POS[x, v.C] = new Vec2();
+                    REACH_ROOT_POS[x, v.C] = new Vec2();
                 }
-                SHIT_ROOT_POS[x, v.C].R = -1;
-                SetShitHorizontal(new Vec2(x, v.C), isneedtotrack);
+                REACH_ROOT_POS[x, v.C].R = -1;
+                SetReachHorizontal(new Vec2(x, v.C), isneedtotrack);
             }
         }
 
@@ -522,18 +522,18 @@ public class ManagerControl : MonoBehaviour {
                 {
                     break;
                 }
-                SHIT[v.R, y] = true;
+                REACH[v.R, y] = true;
                 if (isneedtotrack == true)
                 {
-                    SHIT_ROOT_POS[v.R, y] = new Vec2();
+                    REACH_ROOT_POS[v.R, y] = new Vec2();
                 }
-                SHIT_ROOT_POS[v.R, y].R = -1;
-                SetShitVerticle(new Vec2(v.R, y), isneedtotrack);
+                REACH_ROOT_POS[v.R, y].R = -1;
+                SetReachVertical(new Vec2(v.R, y), isneedtotrack);
             }
         }
     }
 
-    public void SetShitHorizontal(Vec2 v, bool isneedtotrack = false)
+    public void SetReachHorizontal(Vec2 v, bool isneedtotrack = false)
     {
         for (int dir = 0; dir < 2; dir++)
         {
@@ -550,13 +550,13 @@ public class ManagerControl : MonoBehaviour {
                 }
                 // A cell that is already marked keeps its first root, so a cell marked earlier in
                 // this search keeps its root.
-                if (!SHIT[v.R, y])
+                if (!REACH[v.R, y])
                 {
-                    SHIT[v.R, y] = true;
+                    REACH[v.R, y] = true;
                     if (isneedtotrack == true)
                     {
-                        SHIT_ROOT_POS[v.R, y].R = v.R;
-                        SHIT_ROOT_POS[v.R, y].C = v.C;
+                        REACH_ROOT_POS[v.R, y].R = v.R;
+                        REACH_ROOT_POS[v.R, y].C = v.C;
                     }
                 }
             }
@@ -608,7 +608,7 @@ public class ManagerControl : MonoBehaviour {
 		}
 	}
 
-    public void SetShitVerticle(Vec2 v, bool isneedtotrack = false)
+    public void SetReachVertical(Vec2 v, bool isneedtotrack = false)
     {
         for (int dir = 0; dir < 2; dir++)
         {
@@ -623,13 +623,13 @@ public class ManagerControl : MonoBehaviour {
                 {
                     break;
                 }
-                if (!SHIT[x, v.C])
+                if (!REACH[x, v.C])
                 {
-                    SHIT[x, v.C] = true;
+                    REACH[x, v.C] = true;
                     if (isneedtotrack == true)
                     {
-                        SHIT_ROOT_POS[x, v.C].R = v.R;
-                        SHIT_ROOT_POS[x, v.C].C = v.C;
+                        REACH_ROOT_POS[x, v.C].R = v.R;
+                        REACH_ROOT_POS[x, v.C].C = v.C;
                     }
                 }
             }
@@ -637,24 +637,24 @@ public class ManagerControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// Call this after SetShit on the start. If a straight run from v reaches any marked cell, the
+    /// Call this after SetReach on the start. If a straight run from v reaches any marked cell, the
     /// path has at most three segments. It is built from 2, 3 or 4 corner points. It is straight
     /// when start, middle and v share a row or a column. It has one bend when start and middle line
-    /// up, and two bends otherwise, taking the turn from SHIT_ROOT_POS. Returns null when no marked
+    /// up, and two bends otherwise, taking the turn from REACH_ROOT_POS. Returns null when no marked
     /// cell is reached.
     /// </summary>
-    public LPath CheckShit(Vec2 v, bool is_slow = false)
+    public LPath CheckReach(Vec2 v, bool is_slow = false)
     {
         bool is_exist = false;
         if (is_slow)
         {
             
-            is_exist = CheckShit_Slow(v);
+            is_exist = CheckReach_Slow(v);
         }
         else
         {
             
-            is_exist = CheckShit_Fast(v);
+            is_exist = CheckReach_Fast(v);
         }
         if (is_exist)
         {
@@ -676,9 +676,9 @@ public class ManagerControl : MonoBehaviour {
                 return new LPath(new Vec2(POS1_SAVE.R, POS1_SAVE.C), new Vec2(POS_SAVE_MIDDLE.R, POS_SAVE_MIDDLE.C), new Vec2(v.R, v.C));
             }
               
-            // The bend Vec2 is passed as is, not copied, so a later tracked SetShit can rewrite
+            // The bend Vec2 is passed as is, not copied, so a later tracked SetReach can rewrite
             // it.
-            return new LPath(new Vec2(POS1_SAVE.R, POS1_SAVE.C), SHIT_ROOT_POS[POS_SAVE_MIDDLE.R, POS_SAVE_MIDDLE.C], new Vec2(POS_SAVE_MIDDLE.R, POS_SAVE_MIDDLE.C), new Vec2(v.R, v.C));
+            return new LPath(new Vec2(POS1_SAVE.R, POS1_SAVE.C), REACH_ROOT_POS[POS_SAVE_MIDDLE.R, POS_SAVE_MIDDLE.C], new Vec2(POS_SAVE_MIDDLE.R, POS_SAVE_MIDDLE.C), new Vec2(v.R, v.C));
         }
         return null;
     }
@@ -687,7 +687,7 @@ public class ManagerControl : MonoBehaviour {
     /// In a shared row or column the end may see POS1 directly. Other pairs use the fast scan that
     /// prefers fewer bends.
     /// </summary>
-    public bool CheckShit_Slow(Vec2 v)
+    public bool CheckReach_Slow(Vec2 v)
     {
         int dx = 0;
         int dy = 0;
@@ -695,22 +695,22 @@ public class ManagerControl : MonoBehaviour {
         {
            
             dx = 0; dy = 1;
-            if (CheckShit_Slow_Child(v, dx, dy))
+            if (CheckReach_Slow_Child(v, dx, dy))
                 return true;
 
             dx = 0; dy = -1;
 
-            if (CheckShit_Slow_Child(v, dx, dy))
+            if (CheckReach_Slow_Child(v, dx, dy))
                 return true;
 
              dx = 1; dy = 0;
 
-            if (CheckShit_Slow_Child(v, dx, dy))
+            if (CheckReach_Slow_Child(v, dx, dy))
                 return true;
 
              dx = -1; dy = 0;
 
-            if (CheckShit_Slow_Child(v, dx, dy))
+            if (CheckReach_Slow_Child(v, dx, dy))
                 return true;
         }
         else
@@ -720,27 +720,27 @@ public class ManagerControl : MonoBehaviour {
             
                 dx = 1; dy = 0;
 
-                if (CheckShit_Slow_Child(v, dx, dy))
+                if (CheckReach_Slow_Child(v, dx, dy))
                     return true;
                
                 dx = -1; dy = 0;
 
-                if (CheckShit_Slow_Child(v, dx, dy))
+                if (CheckReach_Slow_Child(v, dx, dy))
                     return true;
 
                 dx = 0; dy = 1;
 
-                if (CheckShit_Slow_Child(v, dx, dy))
+                if (CheckReach_Slow_Child(v, dx, dy))
                     return true;
 
                 dx = 0; dy = -1;
 
-                if (CheckShit_Slow_Child(v, dx, dy))
+                if (CheckReach_Slow_Child(v, dx, dy))
                     return true;
             }
             else
             {
-                return CheckShit_Fast(v, true);
+                return CheckReach_Fast(v, true);
             }
         }
         return false;
@@ -752,9 +752,9 @@ public class ManagerControl : MonoBehaviour {
     /// the first two-bend candidate is kept and used only if no such cell turns up. Without it, the
     /// first marked cell wins.
     /// </summary>
-    public bool CheckShit_Fast(Vec2 v, bool is_find_best_way = false)
+    public bool CheckReach_Fast(Vec2 v, bool is_find_best_way = false)
     {
-        CheckShit_Fast_temp = null;
+        CheckReach_Fast_temp = null;
         for (int dir = 0; dir < 4; dir++)
         {
             for (int dulieu = 1; dulieu < NumCol; dulieu++)
@@ -765,13 +765,13 @@ public class ManagerControl : MonoBehaviour {
                 {
                     break;
                 }
-                if (map[x, y] != -1 && !SHIT[x, y])
+                if (map[x, y] != -1 && !REACH[x, y])
                 {
                     break;
                 }
-                if (SHIT[x, y])
+                if (REACH[x, y])
                 {
-                    if (is_find_best_way == false || SHIT_ROOT_POS[x, y].R == -1)
+                    if (is_find_best_way == false || REACH_ROOT_POS[x, y].R == -1)
                     {
                   
                         POS_SAVE_MIDDLE = new Vec2(x, y);
@@ -779,25 +779,25 @@ public class ManagerControl : MonoBehaviour {
                     }
                     else
                     {
-                        if (CheckShit_Fast_temp == null)
+                        if (CheckReach_Fast_temp == null)
                         {
                          
-                            CheckShit_Fast_temp = new Vec2(x, y);
+                            CheckReach_Fast_temp = new Vec2(x, y);
                         }
                     }
                 }
             }
         }
-        if (CheckShit_Fast_temp != null)
+        if (CheckReach_Fast_temp != null)
         {
          
-            POS_SAVE_MIDDLE = new Vec2(CheckShit_Fast_temp.R, CheckShit_Fast_temp.C);
+            POS_SAVE_MIDDLE = new Vec2(CheckReach_Fast_temp.R, CheckReach_Fast_temp.C);
             return true;
         }
         return false;
     }
 
-    public bool CheckShit_Slow_Child(Vec2 v, int dx, int dy)
+    public bool CheckReach_Slow_Child(Vec2 v, int dx, int dy)
     {
         for (int dr = 1; dr < NumCol; dr++)
         {
@@ -819,7 +819,7 @@ public class ManagerControl : MonoBehaviour {
             {
                 break;
             }
-            if (SHIT[x, y])
+            if (REACH[x, y])
             {
                 POS_SAVE_MIDDLE = new Vec2(x, y);
                 return true;
@@ -962,8 +962,8 @@ public class ManagerControl : MonoBehaviour {
 	/// <summary>
 	/// Returns true when some equal pair can be joined, leaving it in hint_pos0/hint_pos1. Also
 	/// returns true when no tile is left; the hints then stay null. For each tile it skips partners
-	/// (h, k) with h &lt;= i and k &lt;= j, which includes the tile itself. It overwrites SHIT,
-	/// SHIT_ROOT_POS, POS1_SAVE and POS_SAVE_MIDDLE, so a path found earlier can't be rebuilt from
+	/// (h, k) with h &lt;= i and k &lt;= j, which includes the tile itself. It overwrites REACH,
+	/// REACH_ROOT_POS, POS1_SAVE and POS_SAVE_MIDDLE, so a path found earlier can't be rebuilt from
 	/// them afterwards.
 	/// </summary>
 	public bool CheckIsAvailable()
@@ -978,8 +978,8 @@ public class ManagerControl : MonoBehaviour {
                 if (map[i, j] != -1)
                 {
                     tcount++;
-                    ResetShit();
-                    SetShit(new Vec2(i, j), true);
+                    ResetReach();
+                    SetReach(new Vec2(i, j), true);
                     
                     for (int h = 1; h < NumRow - 1; h++)
                     {
@@ -990,7 +990,7 @@ public class ManagerControl : MonoBehaviour {
                                 if (map[h, k] == map[i, j])
                                 {
                                     
-                                    if (CheckShit_Fast(new Vec2(h, k)))
+                                    if (CheckReach_Fast(new Vec2(h, k)))
                                     {
                                         hint_pos0 = new Vec2(i, j);
                                         hint_pos1 = new Vec2(h, k);
