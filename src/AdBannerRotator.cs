@@ -91,20 +91,20 @@ public class AdBannerRotator : MonoBehaviour {
 
 				for(int u2=0;u2<data2.Count; u2++){
 
-					String vale = datanode.ChildNodes[u].ChildNodes[u2].InnerText;
+					String text = datanode.ChildNodes[u].ChildNodes[u2].InnerText;
 
 					switch(u2){
 					case 0:
-						datum.Add (vale);
+						datum.Add (text);
 						break;
 					case 1:
-						description.Add (vale);
+						description.Add (text);
 						break;
 					case 2:
-						photo.Add (vale);
+						photo.Add (text);
 						break;
 					case 3:
-						link_store.Add (vale);
+						link_store.Add (text);
 						break;
 				
 					}

@@ -39,7 +39,7 @@ public class ManagerControl : MonoBehaviour {
     public int NumItem;
     private int LevelGame;
     public Sprite[] Backgrounds;
-    bool isClickShowYoLoad = false;
+    bool isClickShowUpload = false;
     public GameObject bgClick2;
     GameObject[] bgClick;
     GameObject[] lsLine;
@@ -138,11 +138,11 @@ public class ManagerControl : MonoBehaviour {
                 v.GetComponent<BoxCollider2D>().enabled = false;
             }
            
-            isClickShowYoLoad = true;
+            isClickShowUpload = true;
             isShowUpload = false;
         }    
 
-        if (isClickShowYoLoad == true)
+        if (isClickShowUpload == true)
         {
             // The game freezes 101 frames later, when countShow drops from 100 to below 0.
             countShow--;
@@ -160,14 +160,12 @@ public class ManagerControl : MonoBehaviour {
 
 
     /// <summary>
-    /// The first argument is the row; it becomes R of the Vec2 despite the local names. Picking the
-    /// selected tile again clears the selection, and a different second tile is tested as a pair.
+    /// The first argument is the row; it becomes R of the Vec2. Picking the selected tile again
+    /// clears the selection, and a different second tile is tested as a pair.
     /// </summary>
     public void _tinhtoan(int _hang, int _cot)
     {
-        int c = _hang;
-        int r = _cot;
-        if (POS1 != null && POS1.C == r && POS1.R == c)
+        if (POS1 != null && POS1.C == _cot && POS1.R == _hang)
         {
             
             DeSelect();
@@ -183,12 +181,12 @@ public class ManagerControl : MonoBehaviour {
             if (POS1 == null)
             {
               
-                Select(new Vec2(c, r));
+                Select(new Vec2(_hang, _cot));
             }
             else
             {
                
-                CheckPair(new Vec2(c, r));
+                CheckPair(new Vec2(_hang, _cot));
             }
 
         }
@@ -485,9 +483,9 @@ public class ManagerControl : MonoBehaviour {
         for (int dir = 0; dir < 2; dir++)
         {
             // Each way until the grid edge or the first tile ends the run.
-            for (int dulieu = 1; dulieu < 16; dulieu++)
+            for (int dr = 1; dr < 16; dr++)
             {
-                int x = v.R + dulieu * D[dir];
+                int x = v.R + dr * D[dir];
                 if (x < 0 || x >= NumRow)
                 {
                     break;
@@ -511,9 +509,9 @@ public class ManagerControl : MonoBehaviour {
 
         for (int dir = 0; dir < 2; dir++)
         {
-            for (int dulieu = 1; dulieu < NumCol; dulieu++)
+            for (int dr = 1; dr < NumCol; dr++)
             {
-                int y = v.C + dulieu * D[dir];
+                int y = v.C + dr * D[dir];
                 if (y < 0 || y >= NumCol)
                 {
                     break;
@@ -537,9 +535,9 @@ public class ManagerControl : MonoBehaviour {
     {
         for (int dir = 0; dir < 2; dir++)
         {
-            for (int dulieu = 1; dulieu < NumCol; dulieu++)
+            for (int dr = 1; dr < NumCol; dr++)
             {
-                int y = v.C + dulieu * D[dir];
+                int y = v.C + dr * D[dir];
                 if (y < 0 || y >= NumCol)
                 {
                     break;
@@ -582,7 +580,7 @@ public class ManagerControl : MonoBehaviour {
                 SortArrayRight();
                 break;
             case 4:
-                SortArrayDow();
+                SortArrayDown();
                 break;
             case 5:
                 SortArrayTop();
@@ -612,9 +610,9 @@ public class ManagerControl : MonoBehaviour {
     {
         for (int dir = 0; dir < 2; dir++)
         {
-            for (int dulieu = 1; dulieu < 16; dulieu++)
+            for (int dr = 1; dr < 16; dr++)
             {
-                int x = v.R + dulieu * D[dir];
+                int x = v.R + dr * D[dir];
                 if (x < 0 || x >= NumRow)
                 {
                     break;
@@ -757,10 +755,10 @@ public class ManagerControl : MonoBehaviour {
         CheckReach_Fast_temp = null;
         for (int dir = 0; dir < 4; dir++)
         {
-            for (int dulieu = 1; dulieu < NumCol; dulieu++)
+            for (int dr = 1; dr < NumCol; dr++)
             {
-                int x = (v.R + dulieu * DY[dir]);
-                int y = (v.C + dulieu * DX[dir]);
+                int x = (v.R + dr * DY[dir]);
+                int y = (v.C + dr * DX[dir]);
                 if (x < 0 || x >= NumRow || y < 0 || y >= NumCol)
                 {
                     break;
@@ -1134,7 +1132,7 @@ public class ManagerControl : MonoBehaviour {
         CheckAndSwapThings();
     }
 
-    public void SortArrayDow()
+    public void SortArrayDown()
     {
         StartCoroutine(movedown());
         RemoveBg();
