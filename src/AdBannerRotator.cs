@@ -9,7 +9,6 @@ public class AdBannerRotator : MonoBehaviour {
 
 	private int value;
 	SpriteRenderer ImageView;
-	WWW www;
 	public SpriteRenderer backgroundRenderer;
 	public String url;
 	public List<String> datum;

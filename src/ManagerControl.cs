@@ -301,7 +301,6 @@ public class ManagerControl : MonoBehaviour {
         int RowItem1 = POS1.R;
         int ColItem1 = POS1.C;
         GameObject _itemselect1 = ls_items[new Vector2(RowItem1, ColItem1)];
-        Vector3 _positemselect1 = _itemselect1.transform.position;
         ls_items.Remove(new Vector2(RowItem1, ColItem1));
         // Set before the wait so path searches treat the cell as empty at once. The sprite is
         // removed only after 0.4 s.
@@ -317,7 +316,6 @@ public class ManagerControl : MonoBehaviour {
         int RowItem2 = POS2.R;
         int ColItem2 = POS2.C;
         GameObject _itemselect = ls_items[new Vector2(RowItem2, ColItem2)];
-        Vector3 _positemselect = _itemselect.transform.position;
         ls_items.Remove(new Vector2(RowItem2, ColItem2));
         map[RowItem2, ColItem2] = -1;
 
@@ -887,7 +885,6 @@ public class ManagerControl : MonoBehaviour {
     {
         _pos_start = v1;
         _pos_stop = v2;
-        Vector3 _sizeObj = new Vector3(ItemWidth, ItemHeight, 0);
         float len = Vector2.Distance(_pos_start, _pos_stop);
         
             GameObject c = (GameObject)Instantiate(_line, Vector3.zero, Quaternion.identity);
@@ -901,9 +898,9 @@ public class ManagerControl : MonoBehaviour {
             c.transform.localPosition = (_pos_start + _pos_stop) / 2;
             c.transform.position = c.transform.position + new Vector3(0.02f, 0, 1);
             v2 = v2 + new Vector3(0.02f, 0, 1);
-            GameObject b = (GameObject)Instantiate(_line1, v2, c.transform.localRotation);
+            Instantiate(_line1, v2, c.transform.localRotation);
             v1 = v1 + new Vector3(0.02f, 0, 1);
-            GameObject a = (GameObject)Instantiate(_line1, v1, c.transform.localRotation);
+            Instantiate(_line1, v1, c.transform.localRotation);
         
        
     }
